@@ -17,10 +17,7 @@ namespace GeneXus.Programs
 							 string aP1_Texto )
 		{
 			initialize();
-			lock ( typeof(prcdebugfile) )
-			{
-				File.AppendAllText( "debug.log", DateTime.Now.ToString( "yyyy-MM-dd HH:mm:ss ") + aP0_Pgmname + ": " + aP1_Texto + Environment.NewLine);
-			}
+			File.AppendAllText( "debug.log", DateTime.Now.ToString( "yyyy-MM-dd HH:mm:ss ") + aP0_Pgmname + ": " + aP1_Texto + Environment.NewLine);
 		}
 
 		public override void initialize( )

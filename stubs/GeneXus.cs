@@ -94,15 +94,12 @@ namespace GeneXus.Data.NTier.ADO
 		{
 			get
 			{
-				lock ( this )
+				if ( conn == null )
 				{
-					if ( conn == null )
-					{
-						conn = new SqliteConnection("Data Source=" + file + ";Mode=ReadWrite");
-						conn.Open();
-					}
-					return conn;
+					conn = new SqliteConnection("Data Source=" + file + ";Mode=ReadWrite");
+					conn.Open();
 				}
+				return conn;
 			}
 		}
 		public void Close( ) { conn?.Dispose(); conn = null; }
