@@ -25,37 +25,37 @@ namespace GeneXus.Programs
 					else parms.Add(arg);
 				}
 				args = (string[])parms.ToArray(typeof(string));
-				long gxree_EmpresaId;
-				short gxree_diasatras;
-				string cAV11tomodif;
+				long aP0_EmpresaId;
+				short aP1_diasatras;
+				string aP2_tomodif;
 				if ( 0 < args.Length )
 				{
 					// Arguments are positional: company id, days back, recipient. A missing one
 					// becomes 0 or an empty string. Val reads "." as the decimal point, and the
 					// cast drops any fraction.
-					gxree_EmpresaId = (long)(NumberUtil.Val( args[0], "."));
+					aP0_EmpresaId = (long)(NumberUtil.Val( args[0], "."));
 				}
 				else
 				{
-					gxree_EmpresaId = 0;
+					aP0_EmpresaId = 0;
 				}
 				if ( 1 < args.Length )
 				{
-					gxree_diasatras = (short)(NumberUtil.Val( args[1], "."));
+					aP1_diasatras = (short)(NumberUtil.Val( args[1], "."));
 				}
 				else
 				{
-					gxree_diasatras = 0;
+					aP1_diasatras = 0;
 				}
 				if ( 2 < args.Length )
 				{
-					cAV11tomodif = args[2];
+					aP2_tomodif = args[2];
 				}
 				else
 				{
-					cAV11tomodif = "";
+					aP2_tomodif = "";
 				}
-				new aenviarcfeexternos().execute( gxree_EmpresaId,  gxree_diasatras,  cAV11tomodif );
+				new aenviarcfeexternos().execute( aP0_EmpresaId,  aP1_diasatras,  aP2_tomodif );
 				return 0 ;
 			}
 			catch ( System.Exception e )
@@ -70,34 +70,34 @@ namespace GeneXus.Programs
 
 		public void executeCmdLine( string[] args )
 		{
-			long gxree_EmpresaId;
-			short gxree_diasatras;
-			string cAV11tomodif;
+			long aP0_EmpresaId;
+			short aP1_diasatras;
+			string aP2_tomodif;
 			if ( 0 < args.Length )
 			{
-				gxree_EmpresaId = (long)(NumberUtil.Val( args[0], "."));
+				aP0_EmpresaId = (long)(NumberUtil.Val( args[0], "."));
 			}
 			else
 			{
-				gxree_EmpresaId = 0;
+				aP0_EmpresaId = 0;
 			}
 			if ( 1 < args.Length )
 			{
-				gxree_diasatras = (short)(NumberUtil.Val( args[1], "."));
+				aP1_diasatras = (short)(NumberUtil.Val( args[1], "."));
 			}
 			else
 			{
-				gxree_diasatras = 0;
+				aP1_diasatras = 0;
 			}
 			if ( 2 < args.Length )
 			{
-				cAV11tomodif = args[2];
+				aP2_tomodif = args[2];
 			}
 			else
 			{
-				cAV11tomodif = "";
+				aP2_tomodif = "";
 			}
-			execute( gxree_EmpresaId,  gxree_diasatras,  cAV11tomodif );
+			execute( aP0_EmpresaId,  aP1_diasatras,  aP2_tomodif );
 		}
 
 		public aenviarcfeexternos( )
