@@ -184,12 +184,11 @@ namespace GeneXus.Programs
 				A15FEEMIRznSoc = P00CS2_A15FEEMIRznSoc[0];
 				n15FEEMIRznSoc = P00CS2_n15FEEMIRznSoc[0];
 				A3FECabId = P00CS2_A3FECabId[0];
-				GXt_char1 = AV13NombrePdf;
 				new prcgetparm(context).execute( "MAILCARPETAENVIOADJUNTOS", out  GXt_char1) ;
 				// The folder value is joined with no separator, so it must end with one. FECabId
 				// 1234 gives folder + "Reci-fact-1234.pdf". Str pads to 15 characters, and Trim
 				// removes the padding.
-				AV13NombrePdf = StringUtil.Trim( GXt_char1) + "Reci-fact-" + StringUtil.Trim( StringUtil.Str( (decimal)(A3FECabId), 15, 0)) + ".pdf";
+				AV13NombrePdf = StringUtil.Trim( GXt_char1) + "Reci-fact-" + StringUtil.Trim( StringUtil.Str( A3FECabId, 15, 0)) + ".pdf";
 				new prcdebugfile(context ).execute(  AV22Pgmname,  "Nombre PDF: " + AV13NombrePdf) ;
 				// The PDF must be written at this path before the mail step below attaches it.
 				new rcomprobantecfeinternal(context ).execute( ref  A1EmpresaId, ref  A2FEFechaAlta, ref  A3FECabId, ref  AV13NombrePdf, ref  A231FEHash) ;
@@ -226,7 +225,6 @@ namespace GeneXus.Programs
 		public override void initialize( )
 		{
 			AV9FEFechaAlta = DateTime.MinValue;
-			scmdbuf = "";
 			P00CS2_A310FEFacturaEsExterna = new short[1] ;
 			P00CS2_n310FEFacturaEsExterna = new bool[] {false} ;
 			P00CS2_A2FEFechaAlta = new DateTime[] {DateTime.MinValue} ;
@@ -264,7 +262,6 @@ namespace GeneXus.Programs
 		private long AV12EmpresaId ;
 		private long A1EmpresaId ;
 		private long A3FECabId ;
-		private string scmdbuf ;
 		private string GXt_char1 ;
 		private string AV22Pgmname ;
 		private DateTime AV9FEFechaAlta ;
