@@ -147,11 +147,11 @@ namespace GeneXus.Data.NTier
 		public SqliteDataReader reader;
 		public int status;
 		public Cursor( CursorDef def ) { this.def = def; }
-		object V( int i ) => reader.IsDBNull(i - 1) ? null : reader.GetValue(i - 1);
-		public short getShort( int i ) => Convert.ToInt16(V(i));
-		public long getLong( int i ) => Convert.ToInt64(V(i));
-		public string getVarchar( int i ) => Convert.ToString(V(i));
-		public DateTime getGXDate( int i ) => V(i) == null ? DateTime.MinValue : reader.GetDateTime(i - 1);
+		object Value( int i ) => reader.IsDBNull(i - 1) ? null : reader.GetValue(i - 1);
+		public short getShort( int i ) => Convert.ToInt16(Value(i));
+		public long getLong( int i ) => Convert.ToInt64(Value(i));
+		public string getVarchar( int i ) => Convert.ToString(Value(i));
+		public DateTime getGXDate( int i ) => Value(i) == null ? DateTime.MinValue : reader.GetDateTime(i - 1);
 		public bool wasNull( int i ) => reader.IsDBNull(i - 1);
 		// Dates are stored and bound as yyyy-MM-dd text.
 		public void SetParameter( int i, object value ) => cmd.Parameters.AddWithValue((string)((Object[])def.parms[i - 1])[0], value is DateTime d ? d.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) : value);
